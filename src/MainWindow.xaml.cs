@@ -58,7 +58,9 @@ namespace DocFreq
             FolderBrowserDialog fbd = new FolderBrowserDialog { Description = "Select Folder"};
             if (fbd.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
-                string[] files = Directory.GetFiles(fbd.SelectedPath, "*.txt", SearchOption.AllDirectories);
+                string[] files = Directory.GetFiles(fbd.SelectedPath, "*.txt", SearchOption.AllDirectories)
+                    // The saved tables (default names below) are not documents, so a rerun leaves them out.
+                    .Where(f => !new[] { "LX_res.txt", "LM_res.txt" }.Contains(Path.GetFileName(f), StringComparer.OrdinalIgnoreCase)).ToArray();
                 msg1.Content = process_files(files);
                 SaveFileDialog sd = new SaveFileDialog
                 {
@@ -120,16 +122,18 @@ namespace DocFreq
         /// </summary>
         private static string convert_file(string fname)
         {
-            Process p = new Process();
-            p.StartInfo.FileName = "mystem";
-            // Runs mystem with -n and -e utf-8 and writes its output beside the source file as
-            // "<name>.stem". The ".stem" extension does not match the "*.txt" search, so a rerun
-            // will not pick these files up as input.
-            p.StartInfo.Arguments = string.Format(" -neutf-8 \"{0}\" \"{0}.stem\"", fname);
-            p.Start();
-            // Waits for mystem to finish so the .stem file is complete before process_file reads
-            // it.
-            p.WaitForExit();
+            using (Process p = new Process())
+            {
+                p.StartInfo.FileName = "mystem";
+                // Runs mystem with -n and -e utf-8 and writes its output beside the source file as
+                // "<name>.stem". The ".stem" extension does not match the "*.txt" search, so a rerun
+                // will not pick these files up as input.
+                p.StartInfo.Arguments = string.Format(" -neutf-8 \"{0}\" \"{0}.stem\"", fname);
+                p.Start();
+                // Waits for mystem to finish so the .stem file is complete before process_file reads
+                // it.
+                p.WaitForExit();
+            }
             return fname+".stem";
         }
 
