@@ -17,11 +17,11 @@ namespace DocFreq
         /// <summary>
         /// Разделитель строк в выдаче mystem.exe
         /// </summary>
-        static string[] sep1 = new string[] { "}\n" };
+        static string[] lineSeparators = new string[] { "}\n" };
         /// <summary>
         /// Разделитель вариантов разбора словоформ в выдаче mystem.exe
         /// </summary>
-        static char[] sep2 = new char[] { '|', '?' };
+        static char[] variantSeparators = new char[] { '|', '?' };
         /// <summary>
         /// массив словарей для хранения статистики по L-формам
         /// </summary>
@@ -148,7 +148,7 @@ namespace DocFreq
                 // Lowercasing before counting merges case variants into one key. Splitting on
                 // "}\n" leaves each entry as "word{variants" with its closing brace removed.
                 // RemoveEmptyEntries drops the empty tail after the last entry.
-                answ = sr.ReadToEnd().ToLower().Split(sep1, StringSplitOptions.RemoveEmptyEntries);
+                answ = sr.ReadToEnd().ToLower().Split(lineSeparators, StringSplitOptions.RemoveEmptyEntries);
             }
             ResLx[idx] = new ConcurrentDictionary<string, int>();
             ResLm[idx] = new ConcurrentDictionary<string, int>();
@@ -170,7 +170,7 @@ namespace DocFreq
                 // Each variant separated by '|' or '?' is counted separately, so one word with
                 // three variants adds 1 to each of three keys. Empty pieces between separators are
                 // discarded.
-                v1 = v.Split(sep2, StringSplitOptions.RemoveEmptyEntries);
+                v1 = v.Split(variantSeparators, StringSplitOptions.RemoveEmptyEntries);
                 foreach (var i in v1)
                 {
                     ResLm[0][i] = ResLm[0].ContainsKey(i) ? ResLm[0][i] = ResLm[0][i] + 1 : 1;
