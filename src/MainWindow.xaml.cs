@@ -152,29 +152,24 @@ namespace DocFreq
             }
             ResLx[idx] = new ConcurrentDictionary<string, int>();
             ResLm[idx] = new ConcurrentDictionary<string, int>();
-            string v;
-            string[] v1;
             // выделить L-форму
             foreach (var s in answ.Select(w => w.Substring(0, w.IndexOf("{"))).AsParallel())
             {
-                v = s;
                 // Slot 0 accumulates across all files, so it ends up holding the corpus-wide
                 // totals.
-                ResLx[0][v] = ResLx[0].ContainsKey(v) ? ResLx[0][v] = ResLx[0][v] + 1 : 1;
-                ResLx[idx][v] = ResLx[idx].ContainsKey(v) ? ResLx[idx][v] = ResLx[idx][v] + 1 : 1;
+                ResLx[0][s] = ResLx[0].ContainsKey(s) ? ResLx[0][s] + 1 : 1;
+                ResLx[idx][s] = ResLx[idx].ContainsKey(s) ? ResLx[idx][s] + 1 : 1;
             }
             //выделить L+M-формы, используюя имеющиеся разделители
             foreach (var s in answ.Select(w => w.Substring(w.IndexOf("{") + 1, w.Length - w.IndexOf("{") -1)).AsParallel())
             {
-                v = s;   
                 // Each variant separated by '|' or '?' is counted separately, so one word with
                 // three variants adds 1 to each of three keys. Empty pieces between separators are
                 // discarded.
-                v1 = v.Split(variantSeparators, StringSplitOptions.RemoveEmptyEntries);
-                foreach (var i in v1)
+                foreach (var variant in s.Split(variantSeparators, StringSplitOptions.RemoveEmptyEntries))
                 {
-                    ResLm[0][i] = ResLm[0].ContainsKey(i) ? ResLm[0][i] = ResLm[0][i] + 1 : 1;
-                    ResLm[idx][i] = ResLm[idx].ContainsKey(i) ? ResLm[idx][i] = ResLm[idx][i] + 1 : 1;
+                    ResLm[0][variant] = ResLm[0].ContainsKey(variant) ? ResLm[0][variant] + 1 : 1;
+                    ResLm[idx][variant] = ResLm[idx].ContainsKey(variant) ? ResLm[idx][variant] + 1 : 1;
                 }
             }
         }
